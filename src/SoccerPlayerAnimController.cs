@@ -59,18 +59,18 @@ public class SoccerPlayerAnimController : MonoBehaviour
             // True when the sprite flip matches moving left, i.e. the player runs the way the
             // sprite faces; otherwise "RunBack" plays.
             bool facingForward = player.sr.flipX == player.moveVector.x < 0;
-            switch (player.playerState)
+            switch ((SoccerPlayer.PlayerStates)player.playerState)
             {
-                case PlayerState.Idle:
+                case SoccerPlayer.PlayerStates.NoMove:
                     cAnim.PlayAnimation("Idle");
                     break;
-                case PlayerState.Tackling:
+                case SoccerPlayer.PlayerStates.Tackle:
                     cAnim.PlayAnimation("Tackle");
                     break;
-                case PlayerState.Stunned:
+                case SoccerPlayer.PlayerStates.Stunned:
                     cAnim.PlayAnimation("Stunned");
                     break;
-                case PlayerState.Shooting:
+                case SoccerPlayer.PlayerStates.Shoot:
                     cAnim.PlayAnimation("Shoot");
                     break;
                 // Any state not listed picks Run, RunBack or Idle from the current movement speed.

@@ -148,7 +148,7 @@ public class TestBall : MonoBehaviour
                 // trigger.
                 if (transform.position.x < MatchManager.Instance.Team1Goal.position.x - 0.5f)
                 {
-                    MatchManager.Instance.Goal(team1Scored: true);
+                    MatchManager.Instance.Goal(toTeam1Goal: true);
                     isGoal = true;
                 }
             }
@@ -156,7 +156,7 @@ public class TestBall : MonoBehaviour
             {
                 if (transform.position.x > MatchManager.Instance.Team2Goal.position.x + 0.5f)
                 {
-                    MatchManager.Instance.Goal(team1Scored: false);
+                    MatchManager.Instance.Goal(toTeam1Goal: false);
                     isGoal = true;
                 }
             }
