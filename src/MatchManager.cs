@@ -322,16 +322,11 @@ public class MatchManager : MonoBehaviour
                 if (dist <= range)
                 {
                     closePlayers.Add(p);
-                    // Range shrinks after each hit, so the list holds only players that were each
-                    // nearer than all earlier additions.
-                    range = dist;
                 }
             }
         }
-        // OrderByDescending returns a new sequence that is discarded here; the returned array
-        // keeps the order of addition.
-        closePlayers.OrderByDescending(x => Vector3.Distance(x.transform.position, position));
-        return closePlayers.ToArray();
+        // Every player within range, farthest first.
+        return closePlayers.OrderByDescending(x => Vector3.Distance(x.transform.position, position)).ToArray();
     }
 
     private void CalcTeamsMaxReach()
@@ -487,9 +482,9 @@ public class MatchManager : MonoBehaviour
             Team2PointsText.text = Team2Points.ToString();
         }
 
-        // The clock restarts at a full minute, but countDown is not reset, so the final 3-2-1 only
-        // plays in the first match.
+        // The clock restarts at a full minute and the final 3-2-1 plays again.
         matchTime = 60;
+        countDown = 3;
 
         Time.timeScale = 1;
         jostic.SetActive(true);

@@ -100,6 +100,7 @@ public class Player : MonoBehaviour
         // the later checks can override it to Control, Pass or Shoot, so the last matching check
         // wins for the frame.
         CheckManualMove();
+        CheckAutoMove(); // Los no seleccionados vuelven a su posición
         CheckControl(); // Comprobar control de pelota
         CheckPass(); // Comprobar pase
         CheckBallShot(); // Comprobar disparo

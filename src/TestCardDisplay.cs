@@ -102,11 +102,14 @@ public class TestCardDisplay : MonoBehaviour
         }
 
 
-        // The icons child order must follow the SoccerPosition enum values; icons shown earlier
-        // are never turned off here.
+        // The icons child order must follow the SoccerPosition enum values; only the current
+        // card's icon is shown.
         if (icons != null && icons.transform.childCount > 0)
         {
-            icons.transform.GetChild((int)cartaActual.position).gameObject.SetActive(true);
+            for (int i = 0; i < icons.transform.childCount; i++)
+            {
+                icons.transform.GetChild(i).gameObject.SetActive(i == (int)cartaActual.position);
+            }
         }
 
     }

@@ -25,11 +25,11 @@ public class TestTeamManager : MonoBehaviour
         {
             Team1Displays[i].MostrarCarta(Team1[i].character);
             var startPosition = Team1[i].startPosition;
-            // Scales x by 22 and z by 11, so e.g. x = 11 becomes 0.5; the result stays local and
-            // is not sent to any display.
+            // Scales x by 22 and z by 11, so e.g. x = 11 becomes 0.5, the display's place.
             startPosition.x /= 22f;
             startPosition.y = 0;
             startPosition.z /= 11f;
+            Team1Displays[i].ActualizarPosicion(startPosition);
         }
         for (int i = 0; i < Team2.Length; i++)
         {
@@ -38,6 +38,7 @@ public class TestTeamManager : MonoBehaviour
             startPosition.x /= 22f;
             startPosition.y = 0;
             startPosition.z /= 11f;
+            Team2Displays[i].ActualizarPosicion(startPosition);
             Debug.Log($"{i} {startPosition}");
         }
     }
