@@ -131,8 +131,7 @@ public class ControlTests
     {
         MatchManager match = Play.LoadGame();
         SoccerPlayer tackler = match.Team1[4];
-        Play.SetState(tackler, States.Move);
-        match.playerControl = tackler;
+        Play.Control(tackler);
 
         // From the front the tackle takes the ball.
         SoccerPlayer holder = match.Team2[4];
@@ -215,8 +214,7 @@ public class ControlTests
     {
         MatchManager match = Play.LoadGame();
         SoccerPlayer striker = match.Team1[4];
-        Play.SetState(striker, States.Move);
-        match.playerControl = striker;
+        Play.Control(striker);
         Input.SetAxis("Vertical", 1f);
         Input.PressKey(KeyCode.LeftShift);
         Play.Seconds(1f);

@@ -57,6 +57,13 @@ static class Play
 
     public static void SetState(SoccerPlayer player, SoccerPlayer.PlayerStates state) => player.playerState = (int)state;
 
+    /// <summary>Lets the person steer this one player while everyone else stands still.</summary>
+    public static void Control(SoccerPlayer player)
+    {
+        SetState(player, SoccerPlayer.PlayerStates.Move);
+        MatchManager.Instance.playerControl = player;
+    }
+
     public static GameObject Object(string name, params Type[] components)
     {
         var go = new GameObject(name);
