@@ -17,9 +17,11 @@ public class CharInfoUIElement : MonoBehaviour
 
     public void SetInfo(SoccerPlayer player)
     {
-        // A null player hides the element by making the images fully transparent.
+        // A null player hides the element by making the images fully transparent; the next player,
+        // the same one included, is shown again.
         if (player == null)
         {
+            currentPlayerName = null;
             charName.text = "";
             charImage.color = new Color(0f, 0f, 0f, 0f);
             charIcon.color = new Color(0f, 0f, 0f, 0f);

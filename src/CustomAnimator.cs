@@ -133,8 +133,8 @@ public class CustomAnimator : MonoBehaviour
         }
         
         // The modulo binds before the addition, so the frame wraps within duration and then adds
-        // initialFrame; duration 0 throws.
-        frame = currentAnimation.initialFrame + (int)(frameTimer / frameTime) % currentAnimation.duration;
+        // initialFrame; duration 0 throws. A non-looping animation holds its last frame.
+        frame = currentAnimation.initialFrame + (currentAnimation.loop ? (int)(frameTimer / frameTime) : System.Math.Min((int)(frameTimer / frameTime), currentAnimation.duration - 1)) % currentAnimation.duration;
 
         if (currentAnimation.loop)
         {

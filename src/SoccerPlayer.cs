@@ -91,8 +91,7 @@ public class SoccerPlayer : MonoBehaviour
         cc = GetComponent<CapsuleCollider>();
         lookDirection = new Vector3((float)((isTeam1) ? 1 : -1), 0f, 0f);
 
-        // Stamina starts full. GetStaminaRatio divides by maxStamina, so a character with
-        // baseStamina 0 gives a NaN or infinite ratio.
+        // Stamina starts full. A character with baseStamina 0 has a ratio of 0.
         currentStamina = maxStamina = character.baseStamina;
 
         // The base speed is saved here because Hability writes 0 into character.baseSpeed while
@@ -1702,7 +1701,7 @@ public class SoccerPlayer : MonoBehaviour
     /// </summary>
     public float GetStaminaRatio()
     {
-        return currentStamina / maxStamina;
+        return maxStamina > 0 ? currentStamina / maxStamina : 0;
     }
 
 

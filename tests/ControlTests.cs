@@ -210,7 +210,7 @@ public class ControlTests
     }
 
     [Fact]
-    public void MarkersFollowTheirTeamsPlayerAndShowStamina()
+    public void MarkersFollowTheirTeamsPlayerAndShowStaminaEmptyForAKeeper()
     {
         MatchManager match = Play.LoadGame();
         SoccerPlayer striker = match.Team1[4];
@@ -226,6 +226,10 @@ public class ControlTests
         Assert.Equal(striker.GetStaminaRatio(), stamina.value);
         Assert.True(stamina.value < 1f);
 
+        Play.Control(match.Team1[0]);
+        PlayerLoop.RunFrame();
+        Assert.Equal(0f, stamina.value);
+
         SoccerPlayer holder = match.Team2[2];
         match.ball.SetPlayerParent(holder.transform);
         Play.Seconds(0.5f);
@@ -235,7 +239,7 @@ public class ControlTests
     }
 
     [Fact]
-    public void CharInfoShowsTheControlledPlayerOrNothing()
+    public void CharInfoShowsTheControlledPlayerOrNothingThenThatPlayerAgain()
     {
         MatchManager match = Play.StartMatch();
         Text name = GameObject.Find("CharName").GetComponent<Text>();
@@ -244,9 +248,16 @@ public class ControlTests
         Assert.Equal("icons/position3", icon.sprite.name);
         Assert.Equal("skins/default/0", GameObject.Find("CharImage").GetComponent<Image>().sprite.name);
 
+        SoccerPlayer leonel = match.playerControl;
         match.playerCanControl = false;
         PlayerLoop.RunFrame();
         Assert.Equal("", name.text);
         Assert.Equal(0f, icon.color.a);
+
+        match.playerCanControl = true;
+        match.ball.SetPlayerParent(leonel.transform);
+        PlayerLoop.RunFrame();
+        Assert.Equal("Leonel\n[León]", name.text);
+        Assert.Equal(1f, icon.color.a);
     }
 }

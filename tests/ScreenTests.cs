@@ -46,7 +46,7 @@ public class ScreenTests
     }
 
     [Fact]
-    public void CustomAnimatorLoopsBetweenItsFramesAndPlaysTheQueuedAnimationAfterTheTail()
+    public void CustomAnimatorLoopsBetweenItsFramesAndPlaysTheQueuedOneShotAfterTheTailToItsLastFrame()
     {
         Play.Empty();
         GameObject go = Play.Object("Sprite", typeof(SpriteRenderer), typeof(CustomAnimator));
@@ -78,12 +78,13 @@ public class ScreenTests
         }
         Assert.Equal(new[] { 4, 5 }, frames.Distinct());
         frames.Clear();
-        for (int i = 0; i < 12; i++)
+        for (int i = 0; i < 30; i++)
         {
             PlayerLoop.RunFrame();
             frames.Add(animator.frame);
         }
         Assert.Equal(new[] { 10, 11 }, frames.Distinct());
+        Assert.Equal(11, frames.Last());
         Assert.Equal("skin0/11", go.GetComponent<SpriteRenderer>().sprite.name);
     }
 
