@@ -60,7 +60,7 @@ public class Habilidad : MonoBehaviour, IPointerClickHandler
 
         yield return new WaitForSeconds(tiempoActivo);
 
-        animacerca.Evaluate();
+        animacerca.Stop();
         panelhabilidad.SetActive(false);
 
         habilidadactivo = false;

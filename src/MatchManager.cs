@@ -193,7 +193,7 @@ public class MatchManager : MonoBehaviour
         if (AudioManager.Instance != null)
         {
             // The sound plays at the scoring team's target goal, the one the ball went into.
-            AudioManager.Instance.PlaySoundFXClip(goalSFX, toTeam1Goal ? Team2Goal.position : Team1Goal.position);
+            AudioManager.Instance.PlaySoundFXClip(goalSFX, toTeam1Goal ? Team1Goal.position : Team2Goal.position);
         }
         // After any goal, control goes to a random Team1 striker, or a random midfielder if there
         // are none; with neither, it stays unchanged.

@@ -416,6 +416,8 @@ public class Player : MonoBehaviour
         MatchController.Instance.currentPlayer = closestPlayer;
         Debug.Log($"Dirección de disparo: {KickForce}");
         ball.ReceiveKick(KickForce);
+
+        currentState = PlayerState.Idle;
     }
 
     private void CheckBallShot()

@@ -94,9 +94,9 @@ public class SoccerPlayer : MonoBehaviour
         // Stamina starts full. A character with baseStamina 0 has a ratio of 0.
         currentStamina = maxStamina = character.baseStamina;
 
-        // The base speed is saved here because Hability writes 0 into character.baseSpeed while
-        // the ability is active and puts this value back when it ends. OnDisable also puts it
-        // back.
+        // The base speed is saved here, and again by UpdateCharacter, because Hability writes 0
+        // into character.baseSpeed while the ability is active and puts this value back when it
+        // ends. OnDisable also puts it back.
         velocityoriginal = character.baseSpeed;
 
         SetInitialInfo();
@@ -143,6 +143,7 @@ public class SoccerPlayer : MonoBehaviour
     public void UpdateCharacter(PlayerCharacter newCharacter)
     {
         character = newCharacter;
+        velocityoriginal = character.baseSpeed;
         SetInitialInfo();
         if (sr.gameObject.TryGetComponent(out SoccerPlayerAnimController newController))
         {
@@ -525,9 +526,9 @@ public class SoccerPlayer : MonoBehaviour
 
     /// <summary>
     /// Used while carrying the ball. It sweeps three rays at +10, 0 and -10 degrees along the
-    /// current move. On the first opponent hit, it turns the original move by +30, -30, +60, -60
-    /// and so on, growing with i. At most 12 tries, so the largest turn is 180 degrees. Only the
-    /// first blocked try turns the move; the new direction is not checked again.
+    /// current move. While an opponent is hit, it turns the original move by +30, -30, +60, -60
+    /// and so on, growing with i, and sweeps the new direction. At most 12 tries, so the largest
+    /// turn is 180 degrees.
     /// </summary>
     private void RotateIfCollision()
     {
@@ -548,7 +549,7 @@ public class SoccerPlayer : MonoBehaviour
                     break;
                 }
             }
-            if (hitDetected)
+            if (!hitDetected)
             {
                 break;
             }
@@ -1031,8 +1032,8 @@ public class SoccerPlayer : MonoBehaviour
                 Vector3 passDir = closestPlayer.transform.position - transform.position;
                 passDir.y = 0f;
 
-                // Forward passes need at least 1 unit of x gain for team 1 but none for team 2.
-                bool isCorrectPosition = closestPlayer.character.position == SoccerPosition.Striker || (isTeam1 && passDir.x >= 1f) || (!isTeam1 && passDir.x <= 0f) || MatchManager.Instance.GetClosePlayers(transform.position, !isTeam1, new List<SoccerPlayer>(), 3f).Length >= 2;
+                // Forward passes need at least 1 unit of x gain for either team.
+                bool isCorrectPosition = closestPlayer.character.position == SoccerPosition.Striker || (isTeam1 && passDir.x >= 1f) || (!isTeam1 && passDir.x <= -1f) || MatchManager.Instance.GetClosePlayers(transform.position, !isTeam1, new List<SoccerPlayer>(), 3f).Length >= 2;
 
                 if (passDir.magnitude <= passRange && isCorrectPosition)
                 {
@@ -1335,10 +1336,10 @@ public class SoccerPlayer : MonoBehaviour
                     {
                         // When its own keeper has the ball, the striker moves to a point 3 from
                         // the keeper on its own side. It stays put if already within 3, measured
-                        // only in x and y.
+                        // in x and z.
                         returnPos = ballOwner.transform.position + 3f * (transform.position - ballOwner.transform.position).normalized;
                         returnPos.y = 0f;
-                        if (Vector2.Distance(returnPos, transform.position) < 3f)
+                        if (Vector2.Distance(new Vector2(returnPos.x, returnPos.z), new Vector2(transform.position.x, transform.position.z)) < 3f)
                         {
                             returnPos = transform.position;
                         }
@@ -1398,8 +1399,7 @@ public class SoccerPlayer : MonoBehaviour
 
     /// <summary>
     /// Shoots only within min(shotForce, 10) of the opposing goal, and only when no opponent is
-    /// within 6 along the current move. The check uses the move direction, not the direction to
-    /// goal.
+    /// within 6 along the direction to goal.
     /// </summary>
     private void ShootToGoal()
     {
@@ -1413,7 +1413,7 @@ public class SoccerPlayer : MonoBehaviour
         {
             bool isGoodShot = true;
             RaycastHit hit;
-            Physics.CapsuleCast(transform.position, transform.position + 6f * moveVector.normalized, 1.5f, moveVector.normalized, out hit, 6f, LayerMask.GetMask("Players"));
+            Physics.CapsuleCast(transform.position, transform.position + 6f * goalDir.normalized, 1.5f, goalDir.normalized, out hit, 6f, LayerMask.GetMask("Players"));
             if (hit.collider != null && hit.collider.TryGetComponent<SoccerPlayer>(out SoccerPlayer player) && player.isTeam1 != isTeam1)
             {
                 isGoodShot = false;
@@ -1589,6 +1589,8 @@ public class SoccerPlayer : MonoBehaviour
     /// </summary>
     public void StartGoalBehavior()
     {
+        // A pending shot, tackle or stun would set Move during the freeze.
+        StopAllCoroutines();
         playerState = (int)PlayerStates.NoMove;
         StartCoroutine(GoalBehavior());
     }

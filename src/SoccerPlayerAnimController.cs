@@ -41,9 +41,8 @@ public class SoccerPlayerAnimController : MonoBehaviour
 
     public void SetSkin()
     {
-        // Guards against missing character data or an empty skin list; cAnim itself is not checked
-        // here, so SetSkin needs a CustomAnimator present.
-        if (player.character != null && player.character.playerVisualsData != null &&
+        // Guards against a missing CustomAnimator, missing character data or an empty skin list.
+        if (cAnim != null && player.character != null && player.character.playerVisualsData != null &&
         player.character.playerVisualsData.playerSkins.Length > 0)
         {
             // Clamps to the last skin, so selectedSkin 5 with 3 skins uses index 2.

@@ -336,9 +336,8 @@ public class TeamManager : MonoBehaviour
     /// </summary>
     void ActualizarSlot(Image slot, Text text, PlayerCharacter jugador)
     {
-        // The check is on portrait but the sprite assigned is cardImage, so a card with a portrait
-        // and no cardImage blanks the slot.
-        if (slot != null && jugador.portrait != null)
+        // A card with no cardImage leaves the slot as it is.
+        if (slot != null && jugador.cardImage != null)
         {
             slot.sprite = jugador.cardImage;
         }

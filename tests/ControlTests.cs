@@ -174,7 +174,10 @@ public class ControlTests
         SoccerPlayer keeper = match.Team1[0];
         SoccerPlayer defender = match.Team1[1];
         match.ball.SetPlayerParent(keeper.transform);
-        Play.Until(() => match.GetBallOwner() == defender, 3f);
+        // The defender may pass on in the frame it receives the ball, so the pass is read as it
+        // leaves the keeper.
+        Play.Until(() => keeper.playerState == (int)States.Shoot, 3f);
+        Assert.Same(defender, match.player1ShouldGetBall);
     }
 
     [Fact]

@@ -243,6 +243,9 @@ public class ScreenTests
         display.AgregarCartaAlEquipo();
         Assert.Same(striker, match.Team1[4].character);
         Assert.Equal(new Vector3(-3.5f, 0.5f, 0f), match.Team1[4].transform.position);
+        // The card keeps its own speed, not the replaced member's.
+        PlayerLoop.RunFrame();
+        Assert.Equal(0f, striker.baseSpeed);
     }
 
     [Fact]

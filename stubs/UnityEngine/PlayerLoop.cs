@@ -121,10 +121,13 @@ namespace UnityEngine
             return coroutine;
         }
 
+        internal static void StopCoroutines(MonoBehaviour owner) => coroutines.RemoveAll(c => c.owner == owner);
+
         private static void Resume(System.Func<Coroutine, bool> due)
         {
             foreach (Coroutine c in coroutines.ToList())
             {
+                if (!coroutines.Contains(c)) continue;
                 // A coroutine ends with its object, as it does when the object is deactivated.
                 if (c.owner == null || !c.owner.gameObject.activeInHierarchy)
                 {

@@ -129,7 +129,11 @@ namespace UnityEngine.Playables
             state = PlayState.Playing;
         }
 
-        public void Evaluate() { }
+        public void Stop()
+        {
+            time = 0;
+            state = PlayState.Paused;
+        }
 
         private void Update()
         {
