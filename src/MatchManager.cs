@@ -64,7 +64,7 @@ public class MatchManager : MonoBehaviour
 
     private void Awake()
     {
-        Pormomento();
+        ComprobarPaneles();
         Instance = this;
 
     }
@@ -446,7 +446,7 @@ public class MatchManager : MonoBehaviour
     /// <summary>
     /// Logs which restart and control panels are unassigned in the inspector.
     /// </summary>
-    private void Pormomento()
+    private void ComprobarPaneles()
     {
         if (panelReinicio == null)
             print("falta asignar el panel reinicio");

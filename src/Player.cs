@@ -410,12 +410,12 @@ public class Player : MonoBehaviour
         playerDirVector.y = 0;
         playerDirVector.Normalize();
         // Vector final de fuerza
-        Vector3 KickForce = playerDirVector * kickForce + Vector3.up * kickAngle;
+        Vector3 kickVector = playerDirVector * kickForce + Vector3.up * kickAngle;
         // Selection moves to the receiver before the kick, so this player stops being
         // currentPlayer.
         MatchController.Instance.currentPlayer = closestPlayer;
-        Debug.Log($"Dirección de disparo: {KickForce}");
-        ball.ReceiveKick(KickForce);
+        Debug.Log($"Dirección de disparo: {kickVector}");
+        ball.ReceiveKick(kickVector);
 
         currentState = PlayerState.Idle;
     }
@@ -452,10 +452,10 @@ public class Player : MonoBehaviour
 
 
         // Vector final de fuerza
-        Vector3 KickForce = shootVector * kickForce + Vector3.up * angle;
-        Debug.Log($"Dirección de disparo: {KickForce}");
+        Vector3 kickVector = shootVector * kickForce + Vector3.up * angle;
+        Debug.Log($"Dirección de disparo: {kickVector}");
 
-        ball.ReceiveKick(KickForce);
+        ball.ReceiveKick(kickVector);
 
         currentState = PlayerState.Control;
     }

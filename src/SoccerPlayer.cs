@@ -217,7 +217,7 @@ public class SoccerPlayer : MonoBehaviour
 
         // btnhabilidad is found in Start by the name "SpecialBtn". If no such object exists, this
         // line throws every frame.
-        Button btnhabilidadx = btnhabilidad.GetComponent<Button>();
+        Button habilidadButton = btnhabilidad.GetComponent<Button>();
 
         // Only the controlled player sets the button, so the button is clickable only while
         // somebody has the ball.
@@ -225,12 +225,12 @@ public class SoccerPlayer : MonoBehaviour
         {
             if (statePlayer != null)
             {
-                btnhabilidadx.interactable = true;
+                habilidadButton.interactable = true;
 
             }
             else
             {
-                btnhabilidadx.interactable = false;
+                habilidadButton.interactable = false;
             }
         }
     }
@@ -979,8 +979,8 @@ public class SoccerPlayer : MonoBehaviour
             }
             else
             {
-                Vector3 goAshCaMa = (testBall.transform.position - transform.position);
-                goAshCaMa.y = 0;
+                Vector3 ballVector = (testBall.transform.position - transform.position);
+                ballVector.y = 0;
 
                 // Home spot shifted by the ball position, as when marking.
                 Vector3 returnPos = (startPosition - transform.position) + new Vector3(0.75f * testBall.transform.position.x, 0f, 0.25f * testBall.transform.position.z);
@@ -997,9 +997,9 @@ public class SoccerPlayer : MonoBehaviour
                         isCorrectPosition = isCorrectPosition && ((startPosition.z == 0) ? (testBall.transform.position.z > -8f && testBall.transform.position.z < 8f) : ((startPosition.z > 0f) ? testBall.transform.position.z >= 8f : testBall.transform.position.z <= -8f));
                         break;
                 }
-                if (isCorrectPosition || goAshCaMa.magnitude < 3f || this == ((isTeam1) ? MatchManager.Instance.player1ShouldGetBall : MatchManager.Instance.player2ShouldGetBall))
+                if (isCorrectPosition || ballVector.magnitude < 3f || this == ((isTeam1) ? MatchManager.Instance.player1ShouldGetBall : MatchManager.Instance.player2ShouldGetBall))
                 {
-                    moveVector = goAshCaMa;
+                    moveVector = ballVector;
                 }
                 else
                 {
@@ -1206,8 +1206,8 @@ public class SoccerPlayer : MonoBehaviour
             }
             else
             {
-                Vector3 goAshCaMa = (testBall.transform.position - transform.position);
-                goAshCaMa.y = 0;
+                Vector3 ballVector = (testBall.transform.position - transform.position);
+                ballVector.y = 0;
 
                 Vector3 returnPos = (startPosition - transform.position) + new Vector3(0.75f * testBall.transform.position.x, 0f, 0.25f * testBall.transform.position.z);
 
@@ -1223,9 +1223,9 @@ public class SoccerPlayer : MonoBehaviour
                         isCorrectPosition = isCorrectPosition && ((startPosition.z == 0) ? (testBall.transform.position.z > -8f && testBall.transform.position.z < 8f) : ((startPosition.z > 0f) ? testBall.transform.position.z >= 8f : testBall.transform.position.z <= -8f));
                         break;
                 }
-                if (isCorrectPosition || goAshCaMa.magnitude < 3f || this == ((isTeam1) ? MatchManager.Instance.player1ShouldGetBall : MatchManager.Instance.player2ShouldGetBall))
+                if (isCorrectPosition || ballVector.magnitude < 3f || this == ((isTeam1) ? MatchManager.Instance.player1ShouldGetBall : MatchManager.Instance.player2ShouldGetBall))
                 {
-                    moveVector = goAshCaMa;
+                    moveVector = ballVector;
                 }
                 else
                 {
@@ -1256,14 +1256,14 @@ public class SoccerPlayer : MonoBehaviour
             {
                 moveVector.z = 0f;
             }
-            bool hasUpperPlayers = false;
+            bool isPressed = false;
             // Counts opponents near the ball as pressure. Only more than two triggers a pass.
             if (MatchManager.Instance.GetClosePlayers(ball.transform.position, !isTeam1, new List<SoccerPlayer>(), 15f).Length > 2) // pressed
             {
-                hasUpperPlayers = true;
+                isPressed = true;
             }
 
-            if (hasUpperPlayers)
+            if (isPressed)
             {
                 List<SoccerPlayer> closePlayers = MatchManager.Instance.GetClosePlayers(ball.transform.position, isTeam1, new List<SoccerPlayer>() { this }, 15f).ToList();
                 List<SoccerPlayer> possibleTargets = closePlayers.FindAll(x => isTeam1 ? x.transform.position.x > transform.position.x : x.transform.position.x < transform.position.x).ToList();
@@ -1299,11 +1299,11 @@ public class SoccerPlayer : MonoBehaviour
                 SoccerPlayer ballOwner = MatchManager.Instance.GetBallOwner();
                 if (ballOwner.isTeam1 != this.isTeam1)
                 {
-                    Vector3 goAshCaMa = (MatchManager.Instance.ball.transform.position - transform.position);
-                    goAshCaMa.y = 0;
+                    Vector3 ballVector = (MatchManager.Instance.ball.transform.position - transform.position);
+                    ballVector.y = 0;
 
 
-                    moveVector = goAshCaMa;
+                    moveVector = ballVector;
 
 
                     // An opposing keeper with the ball is never chased. The striker goes back to
@@ -1318,9 +1318,9 @@ public class SoccerPlayer : MonoBehaviour
                     }
 
 
-                    if (tackleCD <= 0f && MatchManager.Instance.ball.transform.parent != null && goAshCaMa.magnitude < 1.5f)
+                    if (tackleCD <= 0f && MatchManager.Instance.ball.transform.parent != null && ballVector.magnitude < 1.5f)
                     {
-                        StartTackle(goAshCaMa.normalized, 2f);
+                        StartTackle(ballVector.normalized, 2f);
                     }
                     
                 }
@@ -1375,10 +1375,10 @@ public class SoccerPlayer : MonoBehaviour
             }
             else
             {
-                Vector3 goAshCaMa = (MatchManager.Instance.ball.transform.position - transform.position);
-                goAshCaMa.y = 0;
+                Vector3 ballVector = (MatchManager.Instance.ball.transform.position - transform.position);
+                ballVector.y = 0;
 
-                moveVector = goAshCaMa;
+                moveVector = ballVector;
             }
         }
     }
