@@ -23,8 +23,8 @@ public class CharInfoUIElement : MonoBehaviour
         {
             currentPlayerName = null;
             charName.text = "";
-            charImage.color = new Color(0f, 0f, 0f, 0f);
-            charIcon.color = new Color(0f, 0f, 0f, 0f);
+            charImage.color = Color.clear;
+            charIcon.color = Color.clear;
             return;
         }
 
@@ -35,8 +35,8 @@ public class CharInfoUIElement : MonoBehaviour
         }
         currentPlayerName = player.gameObject.name;
 
-        charImage.color = new Color(1f, 1f, 1f, 1f);
-        charIcon.color = new Color(1f, 1f, 1f, 1f);
+        charImage.color = Color.white;
+        charIcon.color = Color.white;
 
         string species = player.character.species;
         // Keeps only the first word of the species.

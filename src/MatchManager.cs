@@ -77,7 +77,7 @@ public class MatchManager : MonoBehaviour
         foreach (SoccerPlayer p in Team1) { Team1Comp[(int)p.character.position]++; }
         for (int i = 0; i < Team1.Length; i++)
         {
-            Team1[i].startPosition = new Vector3(0, 0, 0);
+            Team1[i].startPosition = Vector3.zero;
             switch (Team1[i].character.position)
             {
                 case SoccerPosition.GoalKeeper:
@@ -113,7 +113,7 @@ public class MatchManager : MonoBehaviour
         foreach (SoccerPlayer p in Team2) { Team2Comp[(int)p.character.position]++; }
         for (int i = 0; i < Team2.Length; i++)
         {
-            Team2[i].startPosition = new Vector3(0, 0, 0);
+            Team2[i].startPosition = Vector3.zero;
             switch (Team2[i].character.position)
             {
                 case SoccerPosition.GoalKeeper:

@@ -20,7 +20,7 @@ public class Player : MonoBehaviour
         Stunned, // Jugador aturdido.
         Ability, // Jugador usando su habilidad.
         Celebrate, // Jugador celebrando un gol.
-        Return // Jugador volviendole a la normalidad después de take aturdimiento
+        Return // Jugador volviendole a la normalidad después de un aturdimiento
     }
 
     #region VARIABLES
@@ -176,7 +176,7 @@ public class Player : MonoBehaviour
     {
         // Linear growth from base at level 1 to max at maxLevel, with growthFactor 1. Example:
         // base 40, max 80, level 7 gives 40 + 40 * (6 / 12) = 60.
-        return baseValue + ((maxValue - baseValue) * Mathf.Pow(((float)currentLevel - 1) / (maxLevel - 1), (float)growthFactor));
+        return baseValue + ((maxValue - baseValue) * Mathf.Pow(((float)currentLevel - 1) / (maxLevel - 1), growthFactor));
     }
 
     // Métodos de actualización
@@ -197,7 +197,7 @@ public class Player : MonoBehaviour
             case PlayerState.Control: // Controlar la pelota
                 Control();
                 break;
-            case PlayerState.Pass: // Paasar la pelota
+            case PlayerState.Pass: // Pasar la pelota
                 Pass();
                 break;
             case PlayerState.Shoot: // Tirar a portería
@@ -433,11 +433,8 @@ public class Player : MonoBehaviour
     {
         Debug.Log("Disparar.");
 
-        // Holds the raw 0..100 stat; the division by 100 happens in the Lerp below.
-        float normalizedShotStat = shot;
-
         // Interpolar la fuerza y el ángulo
-        float kickForce = Mathf.Lerp(15f, 25f, normalizedShotStat / 100);
+        float kickForce = Mathf.Lerp(15f, 25f, shot / 100);
         Debug.Log("Fuerza final: " + kickForce);
         // The shot goes from the player's centre through the ball control point, along the way the
         // ball is held, not toward the goal.

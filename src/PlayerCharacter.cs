@@ -19,7 +19,7 @@ public class PlayerCharacter : ScriptableObject
     public CardRarity rarity; // De 1 a 5 Raros
     public SoccerPosition position; // POR, DEF, MED, DEL
     [Header("Imagen")]
-    public Sprite portrait; // Retrato para screens del juegov
+    public Sprite portrait; // Retrato para screens del juego
     public Sprite cardImage; // Imagen para la tarjeta
     [Header("Skins")]
     public PlayerVisualsData playerVisualsData;

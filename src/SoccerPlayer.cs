@@ -89,7 +89,7 @@ public class SoccerPlayer : MonoBehaviour
     {
         rb = GetComponent<Rigidbody>();
         cc = GetComponent<CapsuleCollider>();
-        lookDirection = new Vector3((float)((isTeam1) ? 1 : -1), 0f, 0f);
+        lookDirection = new Vector3((isTeam1) ? 1 : -1, 0f, 0f);
 
         // Stamina starts full. A character with baseStamina 0 has a ratio of 0.
         currentStamina = maxStamina = character.baseStamina;
@@ -634,9 +634,6 @@ public class SoccerPlayer : MonoBehaviour
             Vector3 ballPos = testBall.transform.position;
             Vector3 ballDir = testBall.transform.position - transform.position;
             ballDir.y = 0f;
-
-            Vector3 returnDir = returnPos.transform.position - testBall.transform.position;
-            returnDir.y = 0f;
 
             // The keeper's box is width x by height y in front of its goal. The box shrinks toward
             // minLimits as the carrier gets close. For a ball 9 from the goal line, t = (9 - 6) /
@@ -1258,7 +1255,7 @@ public class SoccerPlayer : MonoBehaviour
             }
             bool isPressed = false;
             // Counts opponents near the ball as pressure. Only more than two triggers a pass.
-            if (MatchManager.Instance.GetClosePlayers(ball.transform.position, !isTeam1, new List<SoccerPlayer>(), 15f).Length > 2) // pressed
+            if (MatchManager.Instance.GetClosePlayers(ball.transform.position, !isTeam1, new List<SoccerPlayer>(), 15f).Length > 2)
             {
                 isPressed = true;
             }
@@ -1266,8 +1263,8 @@ public class SoccerPlayer : MonoBehaviour
             if (isPressed)
             {
                 List<SoccerPlayer> closePlayers = MatchManager.Instance.GetClosePlayers(ball.transform.position, isTeam1, new List<SoccerPlayer>() { this }, 15f).ToList();
-                List<SoccerPlayer> possibleTargets = closePlayers.FindAll(x => isTeam1 ? x.transform.position.x > transform.position.x : x.transform.position.x < transform.position.x).ToList();
-                closePlayers = closePlayers.FindAll(x => !possibleTargets.Contains(x)).FindAll(x => System.Math.Abs(x.transform.position.x - transform.position.x) < 6f).ToList();
+                List<SoccerPlayer> possibleTargets = closePlayers.FindAll(x => isTeam1 ? x.transform.position.x > transform.position.x : x.transform.position.x < transform.position.x);
+                closePlayers = closePlayers.FindAll(x => !possibleTargets.Contains(x)).FindAll(x => System.Math.Abs(x.transform.position.x - transform.position.x) < 6f);
                 if (possibleTargets.Count > 0)
                 {
                     foreach (SoccerPlayer possibleTarget in possibleTargets)
@@ -1690,9 +1687,7 @@ public class SoccerPlayer : MonoBehaviour
         {
             Gizmos.color = Color.red;
 
-            Vector3 ballPos = transform.position;
-
-            Gizmos.DrawLine(ballPos, ballPos + 5f * moveVector.normalized);
+            Gizmos.DrawLine(transform.position, transform.position + 5f * moveVector.normalized);
         }
         Gizmos.color = Color.white;
         Gizmos.DrawWireSphere(transform.position, 3f);

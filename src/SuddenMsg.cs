@@ -46,7 +46,7 @@ public class SuddenMsg : MonoBehaviour
         // Goes from 0 to 1 as time passes, e.g. at 1 s of 2 s, t is 0.5 and scale is 1.5 with the
         // defaults.
         float t = (duration - timeLeft) / duration;
-        transform.localScale = (initialScale + t * (finalScale - initialScale)) * new Vector3(1, 1, 1);
+        transform.localScale = (initialScale + t * (finalScale - initialScale)) * Vector3.one;
         text.color = new Color(text.color.r, text.color.g, text.color.b, initialOpacity + t * (finalOpacity - initialOpacity));
 
         // Unscaled time keeps the message animating while the game is paused.
